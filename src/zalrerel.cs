@@ -1,0 +1,137 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Xml.Linq;
+using Leadtools;
+using Leadtools.Codecs;
+using Leadtools.ImageProcessing;
+namespace zalrerel
+{
+    partial class zalrerel
+    {
+        /// <summary>
+        /// Posts a GetDMRImage SOAP call to requestUrl, decodes the Base64 image it returns,
+        /// rotates it by sRot degrees and writes it to desFileUrl as JPEG. All failures are only
+        /// written to the console; nothing is returned or rethrown.
+        /// </summary>
+        public void save2(string UserCode, string ip, string fileId, string picId, string patNo, string outDate, string picName, string desFileUrl, string requestUrl, double sRot)
+        {
+            string url = $"{requestUrl}/DMRWebService/DMRWebService.asmx";
+            string soapAction = "http://tempuri.org/GetDMRImage";
+
+            // 构造 SOAP 请求内容
+            string soapRequest = $@"<?xml version=""1.0"" encoding=""utf-8""?>
+                            <soap:Envelope xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" 
+                                            xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" 
+                                            xmlns:soap=""http://schemas.xmlsoap.org/soap/envelope/""> 
+                              <soap:Body>
+                                <GetDMRImage xmlns=""http://tempuri.org/"">
+                                  <mUserCode>{UserCode}</mUserCode>
+                                  <mIp>{ip}</mIp>
+                                  <mDmrId>{fileId}</mDmrId>
+                                  <mPicId>{picId}</mPicId>
+                                  <mPatNo>{patNo}</mPatNo>
+                                  <mOutDate>{outDate}</mOutDate>
+                                  <mImageName>{picName}</mImageName>
+                                  <mImageType>1</mImageType>
+                                </GetDMRImage>
+                              </soap:Body>
+                            </soap:Envelope>";
+            Console.WriteLine(soapRequest);
+            using (HttpClient httpClient = new HttpClient())
+            {
+                httpClient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("text/xml"));
+                httpClient.DefaultRequestHeaders.Add("SOAPAction", soapAction);
+                HttpContent content = new StringContent(soapRequest, Encoding.UTF8, "text/xml");
+
+                // Covers transport errors, a non-success status, malformed XML and bad Base64.
+                // Only ex.Message is printed.
+                try
+                {
+                    // .Result blocks until the call finishes, and a failure here reaches the catch
+                    // wrapped in an AggregateException.
+                    HttpResponseMessage response = httpClient.PostAsync(url, content).Result;
+                    response.EnsureSuccessStatusCode();
+
+                    string responseText = response.Content.ReadAsStringAsync().Result;
+
+                    XDocument doc = XDocument.Parse(responseText);
+                    XNamespace ns = "http://tempuri.org/";
+                    // If the result element is absent, the method ends without saving and without
+                    // any message.
+                    XElement fileSaveIdElement = doc.Descendants(ns + "GetDMRImageResult").FirstOrDefault();
+
+                    if (fileSaveIdElement != null)
+                    {
+                        // 获取元素值
+                        string base64String = fileSaveIdElement.Value;
+
+                        // 将 Base64 字符串转换为字节数组
+                        byte[] imageBytes = Convert.FromBase64String(base64String);
+
+                        // 1) Initialize the RasterCodecs.
+                        RasterCodecs.Startup();
+
+                        // 2) Create a new codecs object.  This does not have to be a local variable.
+                        RasterCodecs codecs = new RasterCodecs();
+
+                        RasterImage image = null;
+                        try
+                        {
+                            image = codecs.Load(new System.IO.MemoryStream(imageBytes));
+                            //1 保存横图
+                            RotateCommand command = new RotateCommand();
+                            // The angle is in hundredths of a degree. sRot is first rounded to a
+                            // whole Int16 (90.4 gives 90, then 9000). A value outside Int16 range
+                            // throws OverflowException, which is caught below.
+                            command.Angle = Convert.ToInt16(sRot) * 100;
+                            command.Run(image);
+
+                            // The factor 1 keeps the rotated width and height, so this only
+                            // resamples bicubically at the current size.
+                            int newHeight = Convert.ToInt32((image.Height * 1));
+                            SizeCommand sizeCommand = new SizeCommand(Convert.ToInt32((image.Width * 1)), newHeight, RasterSizeFlags.Bicubic);
+                            sizeCommand.Run(image);
+
+
+                            RasterImageFormat outputFormat = RasterImageFormat.Jpeg;
+
+                            // JPEG is saved at no more than 24 bits per pixel, so a 32-bit image
+                            // is written at 24 and lower depths pass through unchanged.
+                            codecs.Save(image, desFileUrl, outputFormat, image.BitsPerPixel > 24 ? 24 : image.BitsPerPixel);
+
+                        }
+                        catch (Exception ex)
+                        {
+                            Console.WriteLine("发生异常：" + ex.Message);
+                            Console.WriteLine("异常堆栈跟踪：" + ex.StackTrace);
+                        }
+                        finally
+                        {
+                            // This runs even when loading or saving fails, so the image is
+                            // released and Shutdown always pairs with the Startup above.
+                            if (image != null)
+                            {
+                                image.Dispose();
+                                image = null;
+                            }
+
+                            // 7) Dispose the codecs
+                            RasterCodecs.Shutdown();
+
+                        }
+
+
+                    }
+
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("Error: " + ex.Message);
+                }
+            }
+
+        }
+    }
+}
