@@ -11,6 +11,43 @@ namespace zalrerel
     partial class zalrerel
     {
         /// <summary>
+        /// Turns the picture at fileUrl by sRot degrees, scales it by zoom and saves it as JPEG to
+        /// desFileUrl, or back over fileUrl when desFileUrl is empty. Failures are only written to the console.
+        /// </summary>
+        public void SavePic(string desFileUrl, int zoom, string fileUrl, string sRot)
+        {
+            RasterCodecs.Startup();
+            RasterCodecs codecs = new RasterCodecs();
+            RasterImage image = null;
+            try
+            {
+                image = codecs.Load(fileUrl);
+                RotateCommand command = new RotateCommand();
+                command.Angle = Convert.ToInt16(sRot) * 100;
+                command.Run(image);
+
+                SizeCommand sizeCommand = new SizeCommand(image.Width * zoom, image.Height * zoom, RasterSizeFlags.Bicubic);
+                sizeCommand.Run(image);
+
+                string outFile = desFileUrl == "" ? fileUrl : desFileUrl;
+                codecs.Save(image, outFile, RasterImageFormat.Jpeg, image.BitsPerPixel > 24 ? 24 : image.BitsPerPixel);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("发生异常：" + ex.Message);
+                Console.WriteLine("异常堆栈跟踪：" + ex.StackTrace);
+            }
+            finally
+            {
+                if (image != null)
+                {
+                    image.Dispose();
+                }
+                RasterCodecs.Shutdown();
+            }
+        }
+
+        /// <summary>
         /// Posts a GetDMRImage SOAP call to requestUrl, decodes the Base64 image it returns,
         /// rotates it by sRot degrees and writes it to desFileUrl as JPEG. All failures are only
         /// written to the console; nothing is returned or rethrown.
