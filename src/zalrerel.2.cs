@@ -13,8 +13,8 @@ namespace zalrerel
             {
                 // A new instance is created for each image.
                 zalrerel ts = new zalrerel();
-                // No zero padding: j=5 gives QSL0005.jpg, but j=12 gives QSL00012.jpg.
-                string p = @"C:\dalrolix-saomiao\示例单位图像\HNSET0001\QSL000" + j.ToString() + ".jpg";
+                // Four digits, zero-padded: j=5 gives QSL0005.jpg and j=12 gives QSL0012.jpg.
+                string p = @"C:\dalrolix-saomiao\示例单位图像\HNSET0001\QSL" + j.ToString("0000") + ".jpg";
                 ts.SavePic("", 1, p,"90");
             }
             

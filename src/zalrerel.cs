@@ -24,6 +24,7 @@ namespace zalrerel
                 image = codecs.Load(fileUrl);
                 RotateCommand command = new RotateCommand();
                 command.Angle = Convert.ToInt16(sRot) * 100;
+                command.Flags = RotateCommandFlags.Resize;
                 command.Run(image);
 
                 SizeCommand sizeCommand = new SizeCommand(image.Width * zoom, image.Height * zoom, RasterSizeFlags.Bicubic);
@@ -43,6 +44,7 @@ namespace zalrerel
                 {
                     image.Dispose();
                 }
+                codecs.Dispose();
                 RasterCodecs.Shutdown();
             }
         }
@@ -123,6 +125,8 @@ namespace zalrerel
                             // whole Int16 (90.4 gives 90, then 9000). A value outside Int16 range
                             // throws OverflowException, which is caught below.
                             command.Angle = Convert.ToInt16(sRot) * 100;
+                            // Resize lets the canvas grow, so a 90-degree turn swaps width and height.
+                            command.Flags = RotateCommandFlags.Resize;
                             command.Run(image);
 
                             // The factor 1 keeps the rotated width and height, so this only
@@ -155,6 +159,7 @@ namespace zalrerel
                             }
 
                             // 7) Dispose the codecs
+                            codecs.Dispose();
                             RasterCodecs.Shutdown();
 
                         }

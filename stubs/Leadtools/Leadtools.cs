@@ -30,7 +30,7 @@ namespace Leadtools.Codecs
 {
     public enum RasterImageFormat { Jpeg }
 
-    public class RasterCodecs
+    public class RasterCodecs : IDisposable
     {
         public static void Startup() { }
         public static void Shutdown() { }
@@ -49,24 +49,30 @@ namespace Leadtools.Codecs
             using SKData data = image.Bitmap.Encode(SKEncodedImageFormat.Jpeg, 90);
             File.WriteAllBytes(fileName, data.ToArray());
         }
+
+        public void Dispose() { }
     }
 }
 
 namespace Leadtools.ImageProcessing
 {
     public enum RasterSizeFlags { Bicubic }
+    public enum RotateCommandFlags { None, Resize }
 
     public class RotateCommand
     {
         /// <summary>Clockwise, in hundredths of a degree.</summary>
         public int Angle { get; set; }
+        /// <summary>Without Resize the picture keeps its size, so a turned one is cropped and padded.</summary>
+        public RotateCommandFlags Flags { get; set; }
 
         public void Run(RasterImage image)
         {
             double radians = Angle / 100.0 * Math.PI / 180;
             double cos = Math.Abs(Math.Cos(radians)), sin = Math.Abs(Math.Sin(radians));
-            int width = (int)Math.Round(image.Width * cos + image.Height * sin);
-            int height = (int)Math.Round(image.Width * sin + image.Height * cos);
+            bool resize = Flags == RotateCommandFlags.Resize;
+            int width = resize ? (int)Math.Round(image.Width * cos + image.Height * sin) : image.Width;
+            int height = resize ? (int)Math.Round(image.Width * sin + image.Height * cos) : image.Height;
             SKBitmap turned = new SKBitmap(width, height);
             using (SKCanvas canvas = new SKCanvas(turned))
             {

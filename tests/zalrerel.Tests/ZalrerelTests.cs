@@ -26,7 +26,7 @@ public class ZalrerelTests
     public void MainTurnsTheScansInTheWorkingFolder()
     {
         string folder = Directory.CreateTempSubdirectory().FullName, before = Directory.GetCurrentDirectory();
-        string[] scans = { Scan(folder, @"C:\dalrolix-saomiao\示例单位图像\HNSET0001\QSL0001.jpg"), Scan(folder, @"C:\dalrolix-saomiao\示例单位图像\HNSET0001\QSL00012.jpg") };
+        string[] scans = { Scan(folder, @"C:\dalrolix-saomiao\示例单位图像\HNSET0001\QSL0001.jpg"), Scan(folder, @"C:\dalrolix-saomiao\示例单位图像\HNSET0001\QSL0012.jpg") };
         Directory.SetCurrentDirectory(folder);
         try { typeof(zalrerel.zalrerel).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] }); }
         finally { Directory.SetCurrentDirectory(before); }
