@@ -129,18 +129,15 @@ namespace zalrerel
                             command.Flags = RotateCommandFlags.Resize;
                             command.Run(image);
 
-                            // The factor 1 keeps the rotated width and height, so this only
+                            // This keeps the rotated width and height, so it only
                             // resamples bicubically at the current size.
-                            int newHeight = Convert.ToInt32((image.Height * 1));
-                            SizeCommand sizeCommand = new SizeCommand(Convert.ToInt32((image.Width * 1)), newHeight, RasterSizeFlags.Bicubic);
+                            SizeCommand sizeCommand = new SizeCommand(image.Width, image.Height, RasterSizeFlags.Bicubic);
                             sizeCommand.Run(image);
 
 
-                            RasterImageFormat outputFormat = RasterImageFormat.Jpeg;
-
                             // JPEG is saved at no more than 24 bits per pixel, so a 32-bit image
                             // is written at 24 and lower depths pass through unchanged.
-                            codecs.Save(image, desFileUrl, outputFormat, image.BitsPerPixel > 24 ? 24 : image.BitsPerPixel);
+                            codecs.Save(image, desFileUrl, RasterImageFormat.Jpeg, image.BitsPerPixel > 24 ? 24 : image.BitsPerPixel);
 
                         }
                         catch (Exception ex)
