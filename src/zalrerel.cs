@@ -109,17 +109,17 @@ namespace zalrerel
                         // 将 Base64 字符串转换为字节数组
                         byte[] imageBytes = Convert.FromBase64String(base64String);
 
-                        // 1) Initialize the RasterCodecs.
+                        // Initialize the RasterCodecs.
                         RasterCodecs.Startup();
 
-                        // 2) Create a new codecs object.  This does not have to be a local variable.
+                        // Create a new codecs object.  This does not have to be a local variable.
                         RasterCodecs codecs = new RasterCodecs();
 
                         RasterImage image = null;
                         try
                         {
                             image = codecs.Load(new System.IO.MemoryStream(imageBytes));
-                            //1 保存横图
+                            // 保存横图
                             RotateCommand command = new RotateCommand();
                             // The angle is in hundredths of a degree. sRot is first rounded to a
                             // whole Int16 (90.4 gives 90, then 9000). A value outside Int16 range
@@ -155,7 +155,7 @@ namespace zalrerel
                                 image = null;
                             }
 
-                            // 7) Dispose the codecs
+                            // Dispose the codecs
                             codecs.Dispose();
                             RasterCodecs.Shutdown();
 
