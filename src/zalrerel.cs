@@ -99,12 +99,12 @@ namespace zalrerel
                     XNamespace ns = "http://tempuri.org/";
                     // If the result element is absent, the method ends without saving and without
                     // any message.
-                    XElement fileSaveIdElement = doc.Descendants(ns + "GetDMRImageResult").FirstOrDefault();
+                    XElement resultElement = doc.Descendants(ns + "GetDMRImageResult").FirstOrDefault();
 
-                    if (fileSaveIdElement != null)
+                    if (resultElement != null)
                     {
                         // 获取元素值
-                        string base64String = fileSaveIdElement.Value;
+                        string base64String = resultElement.Value;
 
                         // 将 Base64 字符串转换为字节数组
                         byte[] imageBytes = Convert.FromBase64String(base64String);
